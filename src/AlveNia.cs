@@ -238,7 +238,7 @@ namespace AlveNia
                                 {
                                     for (int i = 0; i < num; i++)
                                     {
-                                        curve.Add(new Pt2d(PoleCurve[i].X + xOffset, PoleCurve[i].Y));
+                                        curve.Add(new Pt2d(PoleCurve[i].X + xOffset + poleCurve.OriginX, PoleCurve[i].Y));
                                         // The hole points are inserted after the first half of the
                                         // template, so the cut path goes through the hole
                                         // mid-pole. Example: 20 pole points insert the hole after
@@ -250,7 +250,7 @@ namespace AlveNia
                                             var ToFirstOffset = CurvePt3D[nCard].B2.X + (PoleWidth - poleCurve.MarkHoleWidth) / 2 * (m_bFlyDirIsRightToLeft[nCard] ? 1 : -1);
                                             for (int m = 0; m < numMarkHole; m++)
                                             {
-                                                curve.Add(new Pt2d(MarkHoleCurve[m].X + xOffset + ToFirstOffset, MarkHoleCurve[m].Y));
+                                                curve.Add(new Pt2d(MarkHoleCurve[m].X + xOffset + ToFirstOffset + poleCurve.OriginX, MarkHoleCurve[m].Y));
                                             }
                                         }
                                     }
@@ -259,7 +259,7 @@ namespace AlveNia
                                 {
                                     for (int i = 0; i < num; i++)
                                     {
-                                        curve.Add(new Pt2d(PoleCurve[i].X + xOffset, PoleCurve[i].Y));
+                                        curve.Add(new Pt2d(PoleCurve[i].X + xOffset + poleCurve.OriginX, PoleCurve[i].Y));
                                     }
                                 }
                             }
@@ -267,7 +267,7 @@ namespace AlveNia
                             {
                                 for (int i = 0; i < num; i++)
                                 {
-                                    curve.Add(new Pt2d(PoleCurve[i].X + xOffset, PoleCurve[i].Y));
+                                    curve.Add(new Pt2d(PoleCurve[i].X + xOffset + poleCurve.OriginX, PoleCurve[i].Y));
                                 }
                             }
                         }
@@ -275,8 +275,6 @@ namespace AlveNia
                         {
                             for (int i = 0; i < num; i++)
                             {
-                                // In this branch only OriginX is added to the template X. The hole
-                                // branches above leave it out.
                                 curve.Add(new Pt2d(PoleCurve[i].X + xOffset + poleCurve.OriginX, PoleCurve[i].Y));
                             }
                         }
@@ -1122,7 +1120,7 @@ namespace AlveNia
             // preview.
             int u = 0;
             /*第一根线*/
-            bool FistLine = true;
+            FistLine[nCard] = true;
             double dLineToStartDist = 0;
             double DistTemp;
             while (m_bUserStop[nCard] == false && u < uCount)
@@ -1335,7 +1333,7 @@ namespace AlveNia
                         else
                         {
                             /*MARK点在极耳上，但极耳分裂后MARK点会丢失，所以这里单圈掐模拟Mark点进行实际位置验证*/
-                            if (ParamIn.MarkHoleOnPole && ((ParamIn.MarkHoleOnFirstLine && p == 0) || (!ParamIn.MarkHoleOnFirstLine && p == pCount - 1)))
+                            if (ParamIn.MarkHoleOnPole && ((ParamIn.MarkHoleOnFirstLine && p == 0 && pm == 0) || (!ParamIn.MarkHoleOnFirstLine && p == pCount - 1 && pm == PoleMode - 1)))
                             {
                                 MarkMarkHoleCurve(nCard, modulate, DistTemp, false, false, ParamIn, LaserOptimize);
                             }
@@ -1588,7 +1586,7 @@ namespace AlveNia
             EzdKernel.E3_MarkerFlyWaitForDistToList(m_idMarkerList[nCard], 0, true);//考虑到有起始工作距离的情况
             int uCount = ParamIn.UnitLoopCount;
             int u = 0;
-            // The first point is sent as 1 and the later points as 0.
+            // The first point is sent as 1, the later points as 0 and the last as 2.
             byte nAction = 1;//BYTE动作对象， 1激光打标开始或跳转。 2激光打标结束或振镜停止 0激光和振镜中间打标
 
             /*PoleCurvePt数组*/
@@ -1610,7 +1608,7 @@ namespace AlveNia
                 }
                 n++;
                 nAction = 0;
-                if (u == uCount - 1 && n == nPointLength - 1)
+                if (n == nPointLength - 1)
                 {
                     nAction = 2;//最后一个点
                 }

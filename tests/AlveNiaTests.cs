@@ -126,6 +126,21 @@ namespace AlveNiaTests
             Assert.Equal(new[] { -5.0, 0, 5, 0, 0, 5, 0, -5 }, EzdKernel.Lines.Skip(1).SelectMany(l => l.Points).SelectMany(p => new[] { p.X, p.Y }));
         }
 
+        [Fact]
+        public void CreatCurve_PlacesATabWithItsHoleAfterOriginX()
+        {
+            var pole = Pole();
+            pole.OriginX = 10;
+            pole.TopChamfer = 0;
+            pole.BottomChamfer = 0;
+            pole.MarkHoleOnPole = true;
+            pole.MarkHoleOnFirstLine = true;
+            Fitted(pole);
+
+            // The start line ends at 40: the tab spans 40 to 60, its 4 wide hole is centred at 50.
+            Assert.Equal(new double[] { 40, 48, 52, 60 }, EzdKernel.Lines[0].Points.Where(p => Math.Round(p.Y, 6) == 15).Select(p => Math.Round(p.X, 6)));
+        }
+
         [Theory]
         [InlineData(false, false)]
         [InlineData(true, true)]
@@ -272,6 +287,35 @@ namespace AlveNiaTests
             Assert.Equal(!bEnableArc, MarkedPoints(list).Any(p => p[0] == 31 && p[1] == 1));
         }
 
+        [Fact]
+        public void LaserWork_EverySplitCutWaitsItsFirstFollowLineWithoutTheFlag()
+        {
+            var alveNia = Fitted(Pole());
+            alveNia.SetOptimize(0, new MarkOptimize { SplitLength = 100, CutLineByFollow = true });
+
+            foreach (int nCut in new[] { 1, 2 })
+            {
+                var flags = Cut(alveNia, 0).Where(c => c.Name == "E3_MarkerFlyWaitForDistToList").Select(c => (bool)c.Args[1]).ToList();
+                Assert.False(flags[0]);
+                Assert.All(flags.Skip(1), Assert.True);
+            }
+        }
+
+        [Fact]
+        public void LaserWork_MarksAHoleOnOneTabOfTheGroupWithoutSplitPole()
+        {
+            var pole = Pole();
+            pole.PoleMode = 2;
+            pole.MarkHoleOnPole = true;
+            pole.MarkHoleOnFirstLine = true;
+            var alveNia = Fitted(pole);
+            alveNia.SetModulate(0, new Modulate { EnablePower = true, MarkHolePowerRadio = 0.7 });
+
+            var list = Cut(alveNia, 0);
+
+            Assert.Single(list, c => c.Name == "E3_MarkerBasicMarkFun1List" && (double)c.Args[1] == 0.7);
+        }
+
         [Theory]
         [InlineData("no fit", false)]
         [InlineData("no fit", true)]
@@ -340,7 +384,9 @@ namespace AlveNiaTests
         [Fact]
         public void LaserWork_FollowStreamsThePreviewFromStartToEnd()
         {
-            var alveNia = Fitted(Pole());
+            var pole = Pole();
+            pole.UnitLoopCount = 2;
+            var alveNia = Fitted(pole);
             Pt2d[] path = EzdKernel.Lines[0].Points;
 
             var sent = Cut(alveNia, 0, true).Where(c => c.Name == "E3_MarkerSendPosCoorDataToList").ToList();
