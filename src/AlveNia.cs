@@ -94,7 +94,9 @@ namespace AlveNia
                 strRst = "极耳高度不足以支持当前倒角半径！";
                 return strRst;
             }
-            if (poleCurve.BottomChamfer + poleCurve.BottomChamfer >= poleCurve.PoleHeight)
+            // One side edge holds a bottom and a top chamfer, so together they must also stay
+            // below the pole height.
+            if (poleCurve.TopChamfer + poleCurve.BottomChamfer >= poleCurve.PoleHeight)
             {
                 strRst = "极耳高度不足以支持当前倒角半径！";
                 return strRst;
@@ -136,7 +138,7 @@ namespace AlveNia
                 strRst = "Mark孔极耳高度不足以支持当前Mark孔倒角半径！";
                 return strRst;
             }
-            if (poleCurve.MarkHoleBottomChamfer + poleCurve.MarkHoleBottomChamfer >= poleCurve.MarkHoleHeight)
+            if (poleCurve.MarkHoleTopChamfer + poleCurve.MarkHoleBottomChamfer >= poleCurve.MarkHoleHeight)
             {
                 strRst = "Mark孔高度不足以支持当前Mark孔倒角半径！";
                 return strRst;
@@ -1304,7 +1306,7 @@ namespace AlveNia
                                     PointB2, MarkHoleStartPt,
                                     dSplitLength, ParamIn, LaserOptimize, modulate);
 
-                                    dLineToStartDist = Math.Abs(xOffset + PointB2.X - StartCurvePt2.X) + ParamIn.MarkHoleWidth;
+                                    dLineToStartDist = Math.Abs(xOffset + MarkHoleStartPt.X - StartCurvePt2.X);
                                     EzdKernel.E3_MarkerFlyWaitForDistToList(m_idMarkerList[nCard], dLineToStartDist, true);
                                     MarkMarkHoleCurve(nCard, modulate, DistTemp, true, true, ParamIn, LaserOptimize);
 
@@ -1335,6 +1337,7 @@ namespace AlveNia
                             /*MARK点在极耳上，但极耳分裂后MARK点会丢失，所以这里单圈掐模拟Mark点进行实际位置验证*/
                             if (ParamIn.MarkHoleOnPole && ((ParamIn.MarkHoleOnFirstLine && p == 0 && pm == 0) || (!ParamIn.MarkHoleOnFirstLine && p == pCount - 1 && pm == PoleMode - 1)))
                             {
+                                EzdKernel.E3_MarkerBasicMarkToPtList(m_idMarkerList[nCard], new Pt3d(DistTemp, PointB2.Y, 0), false, false);
                                 MarkMarkHoleCurve(nCard, modulate, DistTemp, false, false, ParamIn, LaserOptimize);
                             }
                         }
@@ -1353,7 +1356,7 @@ namespace AlveNia
                             Pt3d Temp = PointA3;
                             Temp.X -= (m_bFlyDirIsRightToLeft[nCard] ? 1 : -1) * LaserOptimize.CircleLeadInExtend;
                             // A lead-in is needed only when the top edge was cut apart. Otherwise
-                            // the path is already at A3.
+                            // the top edge is cut on to A3.
                             if (LaserOptimize.SplitPole)
                             {
                                 Pt3d ptLeadInStartPt = Temp;
@@ -1363,6 +1366,10 @@ namespace AlveNia
                                     modulate.EnableSpeed, modulate.LineSpeedRadio,
                                     modulate.EnableFreq, modulate.LineFreqRadio);
                                 EzdKernel.E3_MarkerBasicMarkToPtList(m_idMarkerList[nCard], Temp, false, false);
+                                EzdKernel.E3_MarkerBasicMarkToPtList(m_idMarkerList[nCard], PointA3, false, false);
+                            }
+                            else
+                            {
                                 EzdKernel.E3_MarkerBasicMarkToPtList(m_idMarkerList[nCard], PointA3, false, false);
                             }
                             EzdKernel.E3_MarkerBasicMarkFun1List(m_idMarkerList[nCard],
@@ -2008,7 +2015,7 @@ namespace AlveNia
         /// <summary>
         /// 调制参数
         /// </summary>
-        private Modulate[] CutModulate = new Modulate[2];
+        private Modulate[] CutModulate = { new Modulate(), new Modulate() };
 
         /// <summary>
         /// 能量跟随参数

@@ -169,13 +169,15 @@ namespace AlveNiaTests
         }
 
         [Theory]
-        [InlineData(10, 1, 15, false, 30, 4, 0.5, "极耳宽度不足以支持当前倒角半径或角度设置！")]
-        [InlineData(2, 5, 10, false, 30, 4, 0.5, "极耳高度不足以支持当前倒角半径！")]
-        [InlineData(2, 1, 15, true, 30, 16, 0.5, "Mark孔宽度超出极耳容纳范围！")]
-        [InlineData(2, 1, 15, false, 9, 4, 0.5, "Mark孔位置超出起始段长度，无法容纳！")]
-        [InlineData(2, 1, 15, false, 30, 4, 2.5, "Mark孔宽度不足以支持当前Mark孔倒角半径或角度设置！")]
-        [InlineData(2, 1, 15, false, 30, 8, 1.5, "Mark孔极耳高度不足以支持当前Mark孔倒角半径！")]
-        public void CreatCurve_RefusesABreachedLimitWithItsMessageAndNoPreview(double dTop, double dBottom, double dHeight, bool bHoleOnPole, double dStartLine, double dHoleWidth, double dHoleBottom, string strMessage)
+        [InlineData(10, 1, 15, false, 30, 4, 0.5, 0.5, "极耳宽度不足以支持当前倒角半径或角度设置！")]
+        [InlineData(2, 5, 10, false, 30, 4, 0.5, 0.5, "极耳高度不足以支持当前倒角半径！")]
+        [InlineData(6, 3, 8, false, 30, 4, 0.5, 0.5, "极耳高度不足以支持当前倒角半径！")]
+        [InlineData(2, 1, 15, true, 30, 16, 0.5, 0.5, "Mark孔宽度超出极耳容纳范围！")]
+        [InlineData(2, 1, 15, false, 9, 4, 0.5, 0.5, "Mark孔位置超出起始段长度，无法容纳！")]
+        [InlineData(2, 1, 15, false, 30, 4, 2.5, 0.5, "Mark孔宽度不足以支持当前Mark孔倒角半径或角度设置！")]
+        [InlineData(2, 1, 15, false, 30, 8, 1.5, 0.5, "Mark孔极耳高度不足以支持当前Mark孔倒角半径！")]
+        [InlineData(2, 1, 15, false, 30, 8, 1, 2.5, "Mark孔高度不足以支持当前Mark孔倒角半径！")]
+        public void CreatCurve_RefusesABreachedLimitWithItsMessageAndNoPreview(double dTop, double dBottom, double dHeight, bool bHoleOnPole, double dStartLine, double dHoleWidth, double dHoleBottom, double dHoleTop, string strMessage)
         {
             var pole = Pole();
             pole.TopChamfer = dTop;
@@ -186,6 +188,7 @@ namespace AlveNiaTests
             pole.StartLine = dStartLine;
             pole.MarkHoleWidth = dHoleWidth;
             pole.MarkHoleBottomChamfer = dHoleBottom;
+            pole.MarkHoleTopChamfer = dHoleTop;
             var alveNia = new AlveNia.AlveNia();
             alveNia.m_bFlyDirIsRightToLeft[0] = true;
             bool bRst = true;
@@ -285,6 +288,8 @@ namespace AlveNiaTests
             var expected = bEnableArc ? new[] { new double[] { 30, 1, 90 }, new double[] { 33, 13, -90 }, new double[] { 47, 13, -90 }, new double[] { 50, 1, 90 } } : new double[0][];
             Assert.Equal(expected, arcs);
             Assert.Equal(!bEnableArc, MarkedPoints(list).Any(p => p[0] == 31 && p[1] == 1));
+            // The top edge is cut to A3 before the chamfer around O3 starts.
+            Assert.Contains(new double[] { 47, 15 }, MarkedPoints(list));
         }
 
         [Fact]
@@ -314,6 +319,36 @@ namespace AlveNiaTests
             var list = Cut(alveNia, 0);
 
             Assert.Single(list, c => c.Name == "E3_MarkerBasicMarkFun1List" && (double)c.Args[1] == 0.7);
+            // The top edge is cut to the hole's start before the hole.
+            Assert.Contains(new double[] { 38, 15 }, MarkedPoints(list));
+        }
+
+        [Fact]
+        public void LaserWork_SplitCutRunsWithoutSetModulate()
+        {
+            var alveNia = new AlveNia.AlveNia();
+            alveNia.m_bFlyDirIsRightToLeft[0] = true;
+            Assert.True(alveNia.CreatCurve(0, Pole()));
+            alveNia.SetOptimize(0, new MarkOptimize { SplitLength = 100 });
+
+            Assert.Contains(Cut(alveNia, 0), c => c.Name == "E3_MarkerBasicMarkToPtList");
+        }
+
+        [Fact]
+        public void LaserWork_WaitsForTheCentredHoleOnALongSplitTopEdge()
+        {
+            var pole = Pole();
+            pole.MarkHoleOnPole = true;
+            pole.MarkHoleOnFirstLine = true;
+            var alveNia = Fitted(pole);
+            alveNia.SetOptimize(0, new MarkOptimize { SplitLength = 5, SplitPole = true });
+            alveNia.SetModulate(0, new Modulate { EnablePower = true, MarkHolePowerRadio = 0.7 });
+
+            var list = Cut(alveNia, 0);
+
+            // The top edge runs 33 to 47, so the 4 wide hole starts at 38.
+            int nHole = list.FindIndex(c => c.Name == "E3_MarkerBasicMarkFun1List" && (double)c.Args[1] == 0.7);
+            Assert.Equal(38, (double)list.Take(nHole).Last(c => c.Name == "E3_MarkerFlyWaitForDistToList").Args[0], 6);
         }
 
         [Theory]
