@@ -48,6 +48,9 @@ namespace JczLaser
             get { return m_bUserStop; }
         }
 
+        /// <summary>
+        /// 启动内核，创建实体管理器并取得各卡
+        /// </summary>
         public LaserBase()
         {
             m_nErr = EzdKernel.E3_Initialize();

@@ -280,6 +280,9 @@ namespace JczLaser
             return Record(Immediate, idMarker, strName, args);
         }
 
+        /// <summary>
+        /// 记入该卡的命令，未知的卡返回E3ERR_INVALID_ID
+        /// </summary>
         private static E3_ERR Record(List<Command>[] commands, int idMarker, string strName, object[] args)
         {
             int nCard = System.Array.IndexOf(s_idMarkers, idMarker);

@@ -359,7 +359,6 @@ namespace AlveNiaTests
         public void LaserWork_SendsNothingWithoutAFitAMarkOptimizeOrAnIdleCard(string strCase, bool bFollow)
         {
             var alveNia = new AlveNia.AlveNia();
-            alveNia.SetModulate(0, new Modulate());
             if (strCase != "no fit")
             {
                 Assert.True(alveNia.CreatCurve(0, Pole()));
@@ -384,7 +383,6 @@ namespace AlveNiaTests
             alveNia.m_bFlyDirIsRightToLeft[0] = true;
             Assert.True(alveNia.CreatCurve(0, Pole()));
             alveNia.SetOptimize(0, new MarkOptimize { SplitLength = 100 });
-            alveNia.SetModulate(0, new Modulate());
             Clear(0);
             Clear(1);
 
