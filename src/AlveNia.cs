@@ -158,7 +158,6 @@ namespace AlveNia
             // Expands one pole template and one hole template into the full repeated path that is
             // cut.
             Pt2d[] Curve = CreatLine(nCard, poleCurve, PoleBaseCurve.ToArray(), MarkHoleBaseCurve.ToArray());
-            int num = Curve.Length;
             // The full path is kept per card. The follow-mode marker streams exactly these points,
             // so the preview and the follow cut share one source.
             PoleCurvePt[nCard] = Curve;
@@ -427,7 +426,6 @@ namespace AlveNia
                 bool bClock = CurvePt3D[nCard].A2B2_Angle < 0;
                 CurveMath.Point centerPoint = new CurveMath.Point((float)CurvePt3D[nCard].O2.X, (float)CurvePt3D[nCard].O2.Y);
                 CurveMath.Point StarPoint = new CurveMath.Point((float)CurvePt3D[nCard].A2.X, (float)CurvePt3D[nCard].A2.Y);
-                CurveMath.Point EndPoint = CurveMath.RotatePoint(StarPoint, StarPoint, centerPoint, Alpha, bClock);
                 for (int i = 0; i < poleCurve.PoleChamferPoint; i++)
                 {
                     // This loop uses i rather than (i + 1), so A2 is included and the end point is
@@ -493,7 +491,6 @@ namespace AlveNia
                 bool bClock = CurvePt3D[nCard].A3B3_Angle < 0;
                 CurveMath.Point centerPoint = new CurveMath.Point((float)CurvePt3D[nCard].O3.X, (float)CurvePt3D[nCard].O3.Y);
                 CurveMath.Point StarPoint = new CurveMath.Point((float)CurvePt3D[nCard].A3.X, (float)CurvePt3D[nCard].A3.Y);
-                CurveMath.Point EndPoint = CurveMath.RotatePoint(StarPoint, StarPoint, centerPoint, Alpha, bClock);
                 for (int i = 0; i < poleCurve.PoleChamferPoint; i++)
                 {
                     CurveMath.Point pt = CurveMath.RotatePoint(StarPoint, StarPoint, centerPoint, Alpha / poleCurve.PoleChamferPoint * i, bClock);
@@ -508,11 +505,9 @@ namespace AlveNia
             //右下倒角
             if (poleCurve.BottomChamfer != 0)
             {
-                Alpha = (Math.PI / 180) * poleCurve.PoleAngle;
                 bool bClock = CurvePt3D[nCard].A4B4_Angle < 0;
                 CurveMath.Point centerPoint = new CurveMath.Point((float)CurvePt3D[nCard].O4.X, (float)CurvePt3D[nCard].O4.Y);
                 CurveMath.Point StarPoint = new CurveMath.Point((float)CurvePt3D[nCard].A4.X, (float)CurvePt3D[nCard].A4.Y);
-                CurveMath.Point EndPoint = CurveMath.RotatePoint(StarPoint, StarPoint, centerPoint, Alpha, bClock);
                 for (int i = 0; i < poleCurve.PoleChamferPoint; i++)
                 {
                     CurveMath.Point pt = CurveMath.RotatePoint(StarPoint, StarPoint, centerPoint, Alpha / poleCurve.PoleChamferPoint * i, bClock);
@@ -690,7 +685,6 @@ namespace AlveNia
                     bClock = !bClock;
                 CurveMath.Point centerPoint = new CurveMath.Point((float)CurvePt3D[nCard].MarkHoleO2.X, (float)CurvePt3D[nCard].MarkHoleO2.Y);
                 CurveMath.Point StarPoint = new CurveMath.Point((float)CurvePt3D[nCard].MarkHoleA2.X, (float)CurvePt3D[nCard].MarkHoleA2.Y);
-                CurveMath.Point EndPoint = CurveMath.RotatePoint(StarPoint, StarPoint, centerPoint, Alpha, bClock);
                 for (int i = 0; i < poleCurve.MarkHoleChamferPoint; i++)
                 {
                     CurveMath.Point pt = CurveMath.RotatePoint(StarPoint, StarPoint, centerPoint, Alpha / poleCurve.MarkHoleChamferPoint * i, bClock);
@@ -755,7 +749,6 @@ namespace AlveNia
                 Alpha = Math.PI - (Math.PI / 180) * poleCurve.MarkHoleAngle;
                 CurveMath.Point centerPoint = new CurveMath.Point((float)CurvePt3D[nCard].MarkHoleO3.X, (float)CurvePt3D[nCard].MarkHoleO3.Y);
                 CurveMath.Point StarPoint = new CurveMath.Point((float)CurvePt3D[nCard].MarkHoleA3.X, (float)CurvePt3D[nCard].MarkHoleA3.Y);
-                CurveMath.Point EndPoint = CurveMath.RotatePoint(StarPoint, StarPoint, centerPoint, Alpha, bClock);
                 for (int i = 0; i < poleCurve.MarkHoleChamferPoint; i++)
                 {
                     CurveMath.Point pt = CurveMath.RotatePoint(StarPoint, StarPoint, centerPoint, Alpha / poleCurve.MarkHoleChamferPoint * i, bClock);
@@ -776,7 +769,6 @@ namespace AlveNia
                 Alpha = Math.PI - Alpha;
                 CurveMath.Point centerPoint = new CurveMath.Point((float)CurvePt3D[nCard].MarkHoleO4.X, (float)CurvePt3D[nCard].MarkHoleO4.Y);
                 CurveMath.Point StarPoint = new CurveMath.Point((float)CurvePt3D[nCard].MarkHoleA4.X, (float)CurvePt3D[nCard].MarkHoleA4.Y);
-                CurveMath.Point EndPoint = CurveMath.RotatePoint(StarPoint, StarPoint, centerPoint, Alpha, bClock);
                 for (int i = 0; i < poleCurve.MarkHoleChamferPoint; i++)
                 {
                     CurveMath.Point pt = CurveMath.RotatePoint(StarPoint, StarPoint, centerPoint, Alpha / poleCurve.MarkHoleChamferPoint * i, bClock);
@@ -1591,8 +1583,6 @@ namespace AlveNia
             }
             // A zero wait after the resets, so streaming starts at once from the new zero.
             EzdKernel.E3_MarkerFlyWaitForDistToList(m_idMarkerList[nCard], 0, true);//考虑到有起始工作距离的情况
-            int uCount = ParamIn.UnitLoopCount;
-            int u = 0;
             // The first point is sent as 1, the later points as 0 and the last as 2.
             byte nAction = 1;//BYTE动作对象， 1激光打标开始或跳转。 2激光打标结束或振镜停止 0激光和振镜中间打标
 
