@@ -298,10 +298,9 @@ namespace AlveNia
                         if (p == pCount - 1)
                         {
                             var O = poleCurve.OriginX + poleCurve.PoleToMarkHoleDist * (m_bFlyDirIsRightToLeft[nCard] ? 1 : -1);
-                            var ToFirstOffset = xOffset;
                             for (int i = 0; i < numMarkHole; i++)
                             {
-                                curve.Add(new Pt2d(MarkHoleCurve[i].X + ToFirstOffset + O, MarkHoleCurve[i].Y));
+                                curve.Add(new Pt2d(MarkHoleCurve[i].X + xOffset + O, MarkHoleCurve[i].Y));
                             }
 
                         }
@@ -828,8 +827,7 @@ namespace AlveNia
                 // the existing object.
                 CutEnergyFollow[nCard].AdjustFlag = follow.AdjustFlag;
                 CutEnergyFollow[nCard].AdjustTime = follow.AdjustTime;
-                int index = FollowList.Count;
-                for (int i = 0; i < index; i++)
+                for (int i = 0; i < FollowList.Count; i++)
                 {
                     //这里需要注意一下，NCARD = 1时，最后一个速度段是可以进行能量跟随测试的。而NCARD = 0时，为了让出X轴上的一段长度作为加速段，此时最后一个速度段无法进行能量跟随测试。
                     CutEnergyFollow[nCard].AdjustRatio[i] = FollowList[i].AdjustRatio;
@@ -842,7 +840,7 @@ namespace AlveNia
         /// <summary>
         /// 根据线长分裂打线1
         /// </summary>
-        private void MarkLineBySplit(int nCard, double dWaitDist, Pt3d StartPt, Pt3d EndPt, double dSplit, GarveNorPole poleCurve, PoleCurve.MarkOptimize LaserOptimize, Modulate modulate)
+        private void MarkLineBySplit(int nCard, double dWaitDist, Pt3d StartPt, Pt3d EndPt, double dSplit, GarveNorPole poleCurve, MarkOptimize LaserOptimize, Modulate modulate)
         {
             // In follow mode the whole segment is sent at once and the card tracks the foil.
             // Otherwise the line is cut into pieces no longer than dSplit.
@@ -864,10 +862,9 @@ namespace AlveNia
                 {
                     // The PSO trigger distance is the wait plus the segment length.
                     var Dist = dWaitDist + Math.Abs(EndPt.X - StartPt.X);
-                    var Action = (byte)1;
                     /*随行模式下不需要再重新跳到下一个偏转点，这里比较区分两种不一样的功能*/
                     m_nErr = EzdKernel.E3_MarkerLaserCtrlWithEncoderPositionToList(m_idMarkerList[nCard], Dist,
-                        LaserOptimize.PsoSpotInterval, LaserOptimize.PsoPulseWidth, Action);
+                        LaserOptimize.PsoSpotInterval, LaserOptimize.PsoPulseWidth, 1);
                 }
                 else
                 {
@@ -904,10 +901,9 @@ namespace AlveNia
                 {
                     // Each piece waits for the foil to move on by one more split length.
                     EzdKernel.E3_MarkerFlyWaitForDistToList(m_idMarkerList[nCard], dWaitDist + n * dSplit, true);
-                    var MarkStartPt = RealStartPt;
 
                     /*这一段是为了使能了引入线或引出线，但又关闭了随行功能并使用分裂打线的情况*/
-                    MarkStartLeadIn(nCard, LaserOptimize, poleCurve, modulate, MarkStartPt);
+                    MarkStartLeadIn(nCard, LaserOptimize, poleCurve, modulate, RealStartPt);
 
                     /*这一段是实际的打线过程*/
                     EzdKernel.E3_MarkerBasicMarkToPtList(m_idMarkerList[nCard], RealStartPt, false, true);
@@ -1187,8 +1183,7 @@ namespace AlveNia
                         {
                             Pt3d Temp = StartCurvePt2;
                             Temp.X -= (m_bFlyDirIsRightToLeft[nCard] ? 1 : -1) * LaserOptimize.CircleLeadInExtend;
-                            Pt3d ptLeadInStartPt = Temp;
-                            MarkStartLeadIn(nCard, LaserOptimize, ParamIn, modulate, ptLeadInStartPt);
+                            MarkStartLeadIn(nCard, LaserOptimize, ParamIn, modulate, Temp);
                             EzdKernel.E3_MarkerBasicMarkFun1List(m_idMarkerList[nCard],
                                 modulate.EnablePower, modulate.LinePowerRadio,
                                 modulate.EnableSpeed, modulate.LineSpeedRadio,
@@ -1204,9 +1199,8 @@ namespace AlveNia
                             if (LaserOptimize.EnableArc)
                             {
                                 Pt3d O = new Pt3d(ParamIn.OriginX + CurvePt3D[nCard].O1.X + xOffset, CurvePt3D[nCard].O1.Y, 0);
-                                var Angle = CurvePt3D[nCard].A1B1_Angle;
                                 /*实际情况下，圆角功能是前端控件专属功能，但为了方便解释，这里不予特殊处理*/
-                                m_nErr = EzdKernel.E3_MarkerArcMarkToPtList(m_idMarkerList[nCard], O, Angle, false, false);
+                                m_nErr = EzdKernel.E3_MarkerArcMarkToPtList(m_idMarkerList[nCard], O, CurvePt3D[nCard].A1B1_Angle, false, false);
                             }
                             else
                             {
@@ -1246,8 +1240,7 @@ namespace AlveNia
                                 modulate.EnableFreq, modulate.TopChamferFreqRadio);
                             if (LaserOptimize.EnableArc)
                             {
-                                var Angle = CurvePt3D[nCard].A2B2_Angle;
-                                m_nErr = EzdKernel.E3_MarkerArcMarkToPtList(m_idMarkerList[nCard], PointO2, Angle, false, false);
+                                m_nErr = EzdKernel.E3_MarkerArcMarkToPtList(m_idMarkerList[nCard], PointO2, CurvePt3D[nCard].A2B2_Angle, false, false);
                             }
                             else
                             {
@@ -1271,8 +1264,7 @@ namespace AlveNia
                                     Temp.X += (m_bFlyDirIsRightToLeft[nCard] ? 1 : -1) * LaserOptimize.CircleLeadOutExtend;
                                     EzdKernel.E3_MarkerBasicMarkToPtList(m_idMarkerList[nCard], Temp, false, false);
                                 }
-                                Pt3d ptLeadOutStartPt = Temp;
-                                MarkEndLeadOut(nCard, LaserOptimize, ParamIn, modulate, ptLeadOutStartPt);
+                                MarkEndLeadOut(nCard, LaserOptimize, ParamIn, modulate, Temp);
                             }
                         }
 
@@ -1351,8 +1343,7 @@ namespace AlveNia
                             // the top edge is cut on to A3.
                             if (LaserOptimize.SplitPole)
                             {
-                                Pt3d ptLeadInStartPt = Temp;
-                                MarkStartLeadIn(nCard, LaserOptimize, ParamIn, modulate, ptLeadInStartPt);
+                                MarkStartLeadIn(nCard, LaserOptimize, ParamIn, modulate, Temp);
                                 EzdKernel.E3_MarkerBasicMarkFun1List(m_idMarkerList[nCard],
                                     modulate.EnablePower, modulate.LinePowerRadio,
                                     modulate.EnableSpeed, modulate.LineSpeedRadio,
@@ -1371,8 +1362,7 @@ namespace AlveNia
                             if (LaserOptimize.EnableArc)
                             {
                                 Pt3d O = new Pt3d(ParamIn.OriginX + CurvePt3D[nCard].O3.X + xOffset, CurvePt3D[nCard].O3.Y, 0);
-                                var Angle = CurvePt3D[nCard].A3B3_Angle;
-                                m_nErr = EzdKernel.E3_MarkerArcMarkToPtList(m_idMarkerList[nCard], O, Angle, false, false);
+                                m_nErr = EzdKernel.E3_MarkerArcMarkToPtList(m_idMarkerList[nCard], O, CurvePt3D[nCard].A3B3_Angle, false, false);
                             }
                             else
                             {
@@ -1409,8 +1399,7 @@ namespace AlveNia
                             if (LaserOptimize.EnableArc)
                             {
                                 Pt3d O = new Pt3d(ParamIn.OriginX + CurvePt3D[nCard].O4.X + xOffset, CurvePt3D[nCard].O4.Y, 0);
-                                var Angle = CurvePt3D[nCard].A4B4_Angle;
-                                m_nErr = EzdKernel.E3_MarkerArcMarkToPtList(m_idMarkerList[nCard], O, Angle, false, false);
+                                m_nErr = EzdKernel.E3_MarkerArcMarkToPtList(m_idMarkerList[nCard], O, CurvePt3D[nCard].A4B4_Angle, false, false);
                             }
                             else
                             {
@@ -1426,14 +1415,13 @@ namespace AlveNia
                             }
 
                             var Temp = PointB4;
-                            if (!(LaserOptimize.CircleLeadOutExtend == 0))
+                            if (LaserOptimize.CircleLeadOutExtend != 0)
                             {
                                 Temp.X += (m_bFlyDirIsRightToLeft[nCard] ? 1 : -1) * LaserOptimize.CircleLeadOutExtend;
                                 EzdKernel.E3_MarkerBasicMarkToPtList(m_idMarkerList[nCard], Temp, false, false);
                             }
 
-                            Pt3d ptLeadOutStartPt = Temp;
-                            MarkEndLeadOut(nCard, LaserOptimize, ParamIn, modulate, ptLeadOutStartPt);
+                            MarkEndLeadOut(nCard, LaserOptimize, ParamIn, modulate, Temp);
                         }
                         else
                         {
@@ -1470,29 +1458,26 @@ namespace AlveNia
                     {
                         if (!ParamIn.MarkHoleOnFirstLine && !ParamIn.MarkHoleOnPole)
                         {
-                            if (p == pCount - 1)
+                            MarkHoleStartPt = new Pt3d(ptLineEnd.X + ParamIn.PoleToMarkHoleDist * (m_bFlyDirIsRightToLeft[nCard] ? 1 : -1), StartPt.Y, 0);
+                            MarkHoleEndPt = new Pt3d(MarkHoleStartPt.X + ParamIn.MarkHoleWidth * (m_bFlyDirIsRightToLeft[nCard] ? 1 : -1), StartPt.Y, 0);
+                            MarkLineBySplit(nCard, dLineToStartDist,
+                                ptLineEnd, MarkHoleStartPt,
+                                dSplitLength, ParamIn, LaserOptimize, modulate);
+                            double MarkOffset = ParamIn.OriginX + xOffset + ParamIn.PoleToMarkHoleDist * (m_bFlyDirIsRightToLeft[nCard] ? 1 : -1);
+                            dLineToStartDist += ParamIn.PoleToMarkHoleDist; //原点到起始发光端走了多长
+                            if (ParamIn.PoleToMarkHoleDist + ParamIn.MarkHoleWidth > dSplitLength)
                             {
-                                MarkHoleStartPt = new Pt3d(ptLineEnd.X + ParamIn.PoleToMarkHoleDist * (m_bFlyDirIsRightToLeft[nCard] ? 1 : -1), StartPt.Y, 0);
-                                MarkHoleEndPt = new Pt3d(MarkHoleStartPt.X + ParamIn.MarkHoleWidth * (m_bFlyDirIsRightToLeft[nCard] ? 1 : -1), StartPt.Y, 0);
-                                MarkLineBySplit(nCard, dLineToStartDist,
-                                    ptLineEnd, MarkHoleStartPt,
-                                    dSplitLength, ParamIn, LaserOptimize, modulate);
-                                double MarkOffset = ParamIn.OriginX + xOffset + ParamIn.PoleToMarkHoleDist * (m_bFlyDirIsRightToLeft[nCard] ? 1 : -1);
-                                dLineToStartDist += ParamIn.PoleToMarkHoleDist; //原点到起始发光端走了多长
-                                if (ParamIn.PoleToMarkHoleDist + ParamIn.MarkHoleWidth > dSplitLength)
-                                {
-                                    EzdKernel.E3_MarkerFlyWaitForDistToList(m_idMarkerList[nCard], dLineToStartDist, true);
-                                    MarkMarkHoleCurve(nCard, modulate, MarkOffset, true, true, ParamIn, LaserOptimize);
-                                }
-                                else
-                                {
-                                    MarkMarkHoleCurve(nCard, modulate, MarkOffset, false, true, ParamIn, LaserOptimize);
-                                }
-                                dLineToStartDist += ParamIn.MarkHoleWidth; //原点到起始发光端走了多长
-                                MarkLineBySplit(nCard, dLineToStartDist,
-                                    MarkHoleEndPt, Temp2,
-                                    dSplitLength, ParamIn, LaserOptimize, modulate);
+                                EzdKernel.E3_MarkerFlyWaitForDistToList(m_idMarkerList[nCard], dLineToStartDist, true);
+                                MarkMarkHoleCurve(nCard, modulate, MarkOffset, true, true, ParamIn, LaserOptimize);
                             }
+                            else
+                            {
+                                MarkMarkHoleCurve(nCard, modulate, MarkOffset, false, true, ParamIn, LaserOptimize);
+                            }
+                            dLineToStartDist += ParamIn.MarkHoleWidth; //原点到起始发光端走了多长
+                            MarkLineBySplit(nCard, dLineToStartDist,
+                                MarkHoleEndPt, Temp2,
+                                dSplitLength, ParamIn, LaserOptimize, modulate);
                         }
                         else
                         {
@@ -1589,16 +1574,11 @@ namespace AlveNia
             /*PoleCurvePt数组*/
             int nPointLength = PoleCurvePt[nCard].Length;
             int n = 0;
-            double dAbsX = 0;
-            double dAbsY = 0;
             while (m_bUserStop[nCard] == false && n < nPointLength)
             {
-                dAbsX = PoleCurvePt[nCard][n].X;
-                dAbsY = PoleCurvePt[nCard][n].Y;
-
-                m_nErr = EzdKernel.E3_MarkerSendPosCoorDataToList(m_idMarkerList[nCard], dAbsX, dAbsY, nAction);
+                m_nErr = EzdKernel.E3_MarkerSendPosCoorDataToList(m_idMarkerList[nCard], PoleCurvePt[nCard][n].X, PoleCurvePt[nCard][n].Y, nAction);
                 // A failed send ends the stream. The list is still ended and waited on.
-                if (m_nErr != 0)
+                if (m_nErr != EzdKernel.E3_ERR.E3ERR_SUCCESS)
                 {
                     MessageBox.Show("数据下传失败，请确认功能授权！", "数据异常", MessageBoxButton.OK, MessageBoxImage.Error);
                     break;

@@ -41,13 +41,12 @@ namespace AlveNia {
         /// </summary>
         /// <param name="rad">弧度</param>
         public static Point RotatePoint(Point A, Point P, Point O, double rad, bool isClockwise = true) {
-            double dis = A.DistanceTo(new Point(O.x,O.y));
+            double dis = A.DistanceTo(O);
             double oriRad = radPOX(O, A.x, A.y);
             // Clockwise subtracts the angle and anticlockwise adds it, so A=(1,0) about O=(0,0)
             // with rad=π/2 clockwise gives (cos(-π/2), sin(-π/2)) ≈ (0,-1).
             double resRad = oriRad - (isClockwise ? 1 : -1) * rad;
-            Point res = new Point(dis * Math.Cos(resRad) + O.x, dis * Math.Sin(resRad) + O.y);
-            return res;
+            return new Point(dis * Math.Cos(resRad) + O.x, dis * Math.Sin(resRad) + O.y);
         }
 
         #endregion
