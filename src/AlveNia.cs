@@ -51,7 +51,7 @@ namespace AlveNia
             GetMarkHole(nCard, poleCurve);
             // The check reads corner points computed above, so it must run after the geometry. A
             // null result means every limit passed.
-            string strRst = CheckCurveIsOutoOfLimit(nCard, poleCurve);
+            string strRst = CheckCurveIsOutOfLimit(nCard, poleCurve);
             if (strRst == null)
             {
                 AddImage(nCard, poleCurve);
@@ -73,7 +73,7 @@ namespace AlveNia
         /// <param name="nCard">曲线创建对应的动态库</param>
         /// <param name="poleCurve">拟合后的曲线</param>
         /// <returns>错误信息，拟合成功时为null</returns>
-        private string CheckCurveIsOutoOfLimit(int nCard, GarveNorPole poleCurve)
+        private string CheckCurveIsOutOfLimit(int nCard, GarveNorPole poleCurve)
         {
             string strRst = null;
             // Pole width is signed and is measured between the two top corners left after the
@@ -168,16 +168,16 @@ namespace AlveNia
 
             // A 10 mm cross at the origin is drawn on pen 2 as a fixed reference mark, apart from
             // the card pens 0 and 1.
-            Pt2d[] Pen = new Pt2d[] {
+            Pt2d[] Cross = new Pt2d[] {
                 new Pt2d(-5, 0),
                 new Pt2d(5, 0)
             };
-            m_nErr = EzdKernel.E3_CreateLines(m_idEM, 2, Pen, Pen.Length, false, false, "");
-            Pen = new Pt2d[] {
+            m_nErr = EzdKernel.E3_CreateLines(m_idEM, 2, Cross, Cross.Length, false, false, "");
+            Cross = new Pt2d[] {
                 new Pt2d(0, 5),
                 new Pt2d(0, -5)
             };
-            m_nErr = EzdKernel.E3_CreateLines(m_idEM, 2, Pen, Pen.Length, false, false, "");
+            m_nErr = EzdKernel.E3_CreateLines(m_idEM, 2, Cross, Cross.Length, false, false, "");
             UpdateLayer();
         }
 
@@ -347,16 +347,16 @@ namespace AlveNia
             else
             {
                 CurveMath.Point centerPoint = new CurveMath.Point((float)CurvePt3D[nCard].O1.X, (float)CurvePt3D[nCard].O1.Y); //初始倒角圆心会随着用户起点位置进行Y向偏移
-                CurveMath.Point StarPoint = new CurveMath.Point((float)CurvePt3D[nCard].A1.X, (float)CurvePt3D[nCard].A1.Y);
+                CurveMath.Point StartPoint = new CurveMath.Point((float)CurvePt3D[nCard].A1.X, (float)CurvePt3D[nCard].A1.Y);
                 // The end point of a full sweep by PoleAngle around O1 becomes B1.
-                CurveMath.Point EndPoint = CurveMath.RotatePoint(StarPoint, StarPoint, centerPoint, Alpha, bClock);
+                CurveMath.Point EndPoint = CurveMath.RotatePoint(StartPoint, StartPoint, centerPoint, Alpha, bClock);
                 CurvePt3D[nCard].B1.X = EndPoint.x;
                 CurvePt3D[nCard].B1.Y = EndPoint.y;
                 for (int i = 0; i < poleCurve.PoleChamferPoint; i++)
                 {
                     // The steps use (i + 1), so A1, which was added above, is not repeated and the
                     // last point equals B1. Example: 3 points at 60° give 20°, 40° and 60°.
-                    CurveMath.Point pt = CurveMath.RotatePoint(StarPoint, StarPoint, centerPoint, Alpha / poleCurve.PoleChamferPoint * (i + 1), bClock);
+                    CurveMath.Point pt = CurveMath.RotatePoint(StartPoint, StartPoint, centerPoint, Alpha / poleCurve.PoleChamferPoint * (i + 1), bClock);
                     PoleBaseCurve.Add(new Pt2d(pt.x, pt.y));
                     CurvePt3D[nCard].A1B1ListPt.Add(new Pt3d(pt.x, pt.y, 0));
                 }
@@ -424,12 +424,12 @@ namespace AlveNia
             {
                 bool bClock = CurvePt3D[nCard].A2B2_Angle < 0;
                 CurveMath.Point centerPoint = new CurveMath.Point((float)CurvePt3D[nCard].O2.X, (float)CurvePt3D[nCard].O2.Y);
-                CurveMath.Point StarPoint = new CurveMath.Point((float)CurvePt3D[nCard].A2.X, (float)CurvePt3D[nCard].A2.Y);
+                CurveMath.Point StartPoint = new CurveMath.Point((float)CurvePt3D[nCard].A2.X, (float)CurvePt3D[nCard].A2.Y);
                 for (int i = 0; i < poleCurve.PoleChamferPoint; i++)
                 {
                     // This loop uses i rather than (i + 1), so A2 is included and the end point is
                     // left out. B2 is appended after the loop so the arc still closes.
-                    CurveMath.Point pt = CurveMath.RotatePoint(StarPoint, StarPoint, centerPoint, Alpha / poleCurve.PoleChamferPoint * i, bClock);
+                    CurveMath.Point pt = CurveMath.RotatePoint(StartPoint, StartPoint, centerPoint, Alpha / poleCurve.PoleChamferPoint * i, bClock);
                     PoleBaseCurve.Add(new Pt2d(pt.x, pt.y));
                     CurvePt3D[nCard].A2B2ListPt.Add(new Pt3d(pt.x, pt.y, 0));
                 }
@@ -489,10 +489,10 @@ namespace AlveNia
             {
                 bool bClock = CurvePt3D[nCard].A3B3_Angle < 0;
                 CurveMath.Point centerPoint = new CurveMath.Point((float)CurvePt3D[nCard].O3.X, (float)CurvePt3D[nCard].O3.Y);
-                CurveMath.Point StarPoint = new CurveMath.Point((float)CurvePt3D[nCard].A3.X, (float)CurvePt3D[nCard].A3.Y);
+                CurveMath.Point StartPoint = new CurveMath.Point((float)CurvePt3D[nCard].A3.X, (float)CurvePt3D[nCard].A3.Y);
                 for (int i = 0; i < poleCurve.PoleChamferPoint; i++)
                 {
-                    CurveMath.Point pt = CurveMath.RotatePoint(StarPoint, StarPoint, centerPoint, Alpha / poleCurve.PoleChamferPoint * i, bClock);
+                    CurveMath.Point pt = CurveMath.RotatePoint(StartPoint, StartPoint, centerPoint, Alpha / poleCurve.PoleChamferPoint * i, bClock);
                     PoleBaseCurve.Add(new Pt2d(pt.x, pt.y));
                     CurvePt3D[nCard].A3B3ListPt.Add(new Pt3d(pt.x, pt.y, 0));
                 }
@@ -506,10 +506,10 @@ namespace AlveNia
             {
                 bool bClock = CurvePt3D[nCard].A4B4_Angle < 0;
                 CurveMath.Point centerPoint = new CurveMath.Point((float)CurvePt3D[nCard].O4.X, (float)CurvePt3D[nCard].O4.Y);
-                CurveMath.Point StarPoint = new CurveMath.Point((float)CurvePt3D[nCard].A4.X, (float)CurvePt3D[nCard].A4.Y);
+                CurveMath.Point StartPoint = new CurveMath.Point((float)CurvePt3D[nCard].A4.X, (float)CurvePt3D[nCard].A4.Y);
                 for (int i = 0; i < poleCurve.PoleChamferPoint; i++)
                 {
-                    CurveMath.Point pt = CurveMath.RotatePoint(StarPoint, StarPoint, centerPoint, Alpha / poleCurve.PoleChamferPoint * i, bClock);
+                    CurveMath.Point pt = CurveMath.RotatePoint(StartPoint, StartPoint, centerPoint, Alpha / poleCurve.PoleChamferPoint * i, bClock);
                     PoleBaseCurve.Add(new Pt2d(pt.x, pt.y));
                     CurvePt3D[nCard].A4B4ListPt.Add(new Pt3d(pt.x, pt.y, 0));
                 }
@@ -614,14 +614,14 @@ namespace AlveNia
             else
             {
                 CurveMath.Point centerPoint = new CurveMath.Point((float)CurvePt3D[nCard].MarkHoleO1.X, (float)CurvePt3D[nCard].MarkHoleO1.Y);
-                CurveMath.Point StarPoint = new CurveMath.Point((float)CurvePt3D[nCard].MarkHoleA1.X, (float)CurvePt3D[nCard].MarkHoleA1.Y);
-                CurveMath.Point EndPoint = CurveMath.RotatePoint(StarPoint, StarPoint, centerPoint, Alpha, bClock);
+                CurveMath.Point StartPoint = new CurveMath.Point((float)CurvePt3D[nCard].MarkHoleA1.X, (float)CurvePt3D[nCard].MarkHoleA1.Y);
+                CurveMath.Point EndPoint = CurveMath.RotatePoint(StartPoint, StartPoint, centerPoint, Alpha, bClock);
                 CurvePt3D[nCard].MarkHoleB1.X = EndPoint.x;
                 CurvePt3D[nCard].MarkHoleB1.Y = EndPoint.y;
                 for (int i = 0; i < poleCurve.MarkHoleChamferPoint; i++)
                 {
                     // Steps use (i + 1), as for the pole, so the start point is not repeated.
-                    CurveMath.Point pt = CurveMath.RotatePoint(StarPoint, StarPoint, centerPoint, Alpha / poleCurve.MarkHoleChamferPoint * (i + 1), bClock);
+                    CurveMath.Point pt = CurveMath.RotatePoint(StartPoint, StartPoint, centerPoint, Alpha / poleCurve.MarkHoleChamferPoint * (i + 1), bClock);
                     MarkHoleBaseCurve.Add(new Pt2d(pt.x, pt.y));
                 }
             }
@@ -683,10 +683,10 @@ namespace AlveNia
                 if (poleCurve.CurveMirrorY)
                     bClock = !bClock;
                 CurveMath.Point centerPoint = new CurveMath.Point((float)CurvePt3D[nCard].MarkHoleO2.X, (float)CurvePt3D[nCard].MarkHoleO2.Y);
-                CurveMath.Point StarPoint = new CurveMath.Point((float)CurvePt3D[nCard].MarkHoleA2.X, (float)CurvePt3D[nCard].MarkHoleA2.Y);
+                CurveMath.Point StartPoint = new CurveMath.Point((float)CurvePt3D[nCard].MarkHoleA2.X, (float)CurvePt3D[nCard].MarkHoleA2.Y);
                 for (int i = 0; i < poleCurve.MarkHoleChamferPoint; i++)
                 {
-                    CurveMath.Point pt = CurveMath.RotatePoint(StarPoint, StarPoint, centerPoint, Alpha / poleCurve.MarkHoleChamferPoint * i, bClock);
+                    CurveMath.Point pt = CurveMath.RotatePoint(StartPoint, StartPoint, centerPoint, Alpha / poleCurve.MarkHoleChamferPoint * i, bClock);
                     MarkHoleBaseCurve.Add(new Pt2d(pt.x, pt.y));
                 }
             }
@@ -747,10 +747,10 @@ namespace AlveNia
                     bClock = !bClock;
                 Alpha = Math.PI - (Math.PI / 180) * poleCurve.MarkHoleAngle;
                 CurveMath.Point centerPoint = new CurveMath.Point((float)CurvePt3D[nCard].MarkHoleO3.X, (float)CurvePt3D[nCard].MarkHoleO3.Y);
-                CurveMath.Point StarPoint = new CurveMath.Point((float)CurvePt3D[nCard].MarkHoleA3.X, (float)CurvePt3D[nCard].MarkHoleA3.Y);
+                CurveMath.Point StartPoint = new CurveMath.Point((float)CurvePt3D[nCard].MarkHoleA3.X, (float)CurvePt3D[nCard].MarkHoleA3.Y);
                 for (int i = 0; i < poleCurve.MarkHoleChamferPoint; i++)
                 {
-                    CurveMath.Point pt = CurveMath.RotatePoint(StarPoint, StarPoint, centerPoint, Alpha / poleCurve.MarkHoleChamferPoint * i, bClock);
+                    CurveMath.Point pt = CurveMath.RotatePoint(StartPoint, StartPoint, centerPoint, Alpha / poleCurve.MarkHoleChamferPoint * i, bClock);
                     MarkHoleBaseCurve.Add(new Pt2d(pt.x, pt.y));
                 }
             }
@@ -767,10 +767,10 @@ namespace AlveNia
                     bClock = !bClock;
                 Alpha = Math.PI - Alpha;
                 CurveMath.Point centerPoint = new CurveMath.Point((float)CurvePt3D[nCard].MarkHoleO4.X, (float)CurvePt3D[nCard].MarkHoleO4.Y);
-                CurveMath.Point StarPoint = new CurveMath.Point((float)CurvePt3D[nCard].MarkHoleA4.X, (float)CurvePt3D[nCard].MarkHoleA4.Y);
+                CurveMath.Point StartPoint = new CurveMath.Point((float)CurvePt3D[nCard].MarkHoleA4.X, (float)CurvePt3D[nCard].MarkHoleA4.Y);
                 for (int i = 0; i < poleCurve.MarkHoleChamferPoint; i++)
                 {
-                    CurveMath.Point pt = CurveMath.RotatePoint(StarPoint, StarPoint, centerPoint, Alpha / poleCurve.MarkHoleChamferPoint * i, bClock);
+                    CurveMath.Point pt = CurveMath.RotatePoint(StartPoint, StartPoint, centerPoint, Alpha / poleCurve.MarkHoleChamferPoint * i, bClock);
                     MarkHoleBaseCurve.Add(new Pt2d(pt.x, pt.y));
                 }
             }
@@ -847,7 +847,7 @@ namespace AlveNia
             if (LaserOptimize.CutLineByFollow)
             {
                 // Only the first line waits without the flag. Every later line passes true.
-                EzdKernel.E3_MarkerFlyWaitForDistToList(m_idMarkerList[nCard], dWaitDist, !FistLine[nCard]);
+                EzdKernel.E3_MarkerFlyWaitForDistToList(m_idMarkerList[nCard], dWaitDist, !FirstLine[nCard]);
                 EzdKernel.E3_MarkerBasicMarkFun1List(m_idMarkerList[nCard],
                     modulate.EnablePower, modulate.LinePowerRadio,
                     modulate.EnableSpeed, modulate.LineSpeedRadio,
@@ -875,7 +875,7 @@ namespace AlveNia
                 /*让振镜同速打线*/
                 m_nErr = EzdKernel.E3_MarkerAdjustScanner2dPosToList(m_idMarkerList[nCard], EndPt.X, EndPt.Y);
                 EndPt.X += poleCurve.OriginX;
-                FistLine[nCard] = false;
+                FirstLine[nCard] = false;
             }
             else
             {
@@ -1110,7 +1110,7 @@ namespace AlveNia
             // preview.
             int u = 0;
             /*第一根线*/
-            FistLine[nCard] = true;
+            FirstLine[nCard] = true;
             double dLineToStartDist = 0;
             double DistTemp;
             while (m_bUserStop[nCard] == false && u < uCount)
@@ -1690,9 +1690,9 @@ namespace AlveNia
 
             Pt3d ptTemp = new Pt3d();
             // 100 / 10 gives 10 strokes of 10 mm.
-            int cutTotleLength = 10 * 10;//划线10次，每次10mm
+            int cutTotalLength = 10 * 10;//划线10次，每次10mm
             int cutSplitLength = 10; //每次线长，等于划线频率
-            for (int i = 0; i < (cutTotleLength / cutSplitLength); i++)
+            for (int i = 0; i < (cutTotalLength / cutSplitLength); i++)
             {
                 if (bReset)
                 {
@@ -2004,7 +2004,7 @@ namespace AlveNia
         /// <summary>
         /// Per-card flag for the first follow line, cleared after that line is sent.
         /// </summary>
-        private bool[] FistLine = { true,true };
+        private bool[] FirstLine = { true,true };
 
         #endregion
     }
