@@ -34,7 +34,13 @@ namespace Example
             alveNia.SetEnergyFollow(0, new EnergyFollow { AdjustFlag = true, AdjustTime = 5 }, table);
 
             alveNia.LaserWork(0);
-            bool bFinished = SpinWait.SpinUntil(() => !alveNia.LaserWorking[0] && EzdKernel.MarkerList[0].Any(c => c.Name == "E3_MarkerListEnd"), 5000);
+            bool bFinished = SpinWait.SpinUntil(() =>
+            {
+                lock (EzdKernel.MarkerList[0])
+                {
+                    return !alveNia.LaserWorking[0] && EzdKernel.MarkerList[0].Any(c => c.Name == "E3_MarkerListEnd");
+                }
+            }, 5000);
 
             Console.WriteLine("Preview: " + EzdKernel.Lines.Count + " lines, " + EzdKernel.Lines[0].Points.Length + " points on pen " + EzdKernel.Lines[0].Pen);
             Console.WriteLine("UnitCurveLength: " + pole.UnitCurveLength);
